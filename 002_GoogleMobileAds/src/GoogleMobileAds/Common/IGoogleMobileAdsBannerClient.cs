@@ -1,0 +1,22 @@
+using GoogleMobileAds.Api;
+
+namespace GoogleMobileAds.Common
+{
+    using Api;
+
+    internal interface IGoogleMobileAdsBannerClient
+    {
+        /// <summary>
+        /// The view is created first; LoadAd, Show and Hide act on that view.
+        /// </summary>
+        void CreateBannerView(string adUnitId, AdSize adSize, AdPosition position);
+
+        void LoadAd(AdRequest request);
+
+        void ShowBannerView();
+
+        void HideBannerView();
+
+        void DestroyBannerView();
+    }
+}
