@@ -44,7 +44,7 @@ public class DataManager : SMonoBehaviour<DataManager> {
 	/// <summary>インスタンス生成時の初期処理</summary>
 	void Awake() {
 		// Saved data loads first because LoadTableStage reads clear status from it.
-		Memorizer.Load();
+		User.Init();
 		LoadTableStage();
 		// loadStatusのチェックする非同期メソッドを起動。
 		StartCoroutine(CheckLoadStatus());
@@ -53,12 +53,13 @@ public class DataManager : SMonoBehaviour<DataManager> {
 	/// <summary>アプリ終了時に呼ばれる</summary>
 	void OnApplicationQuit() {
 		SaveSaveData();
-		Memorizer.Save();
+		User.Save();
 		Debug.Log("お疲れさまでした");
 	}
 
 	void OnApplicationPause(bool pauseStatus) {
-		Memorizer.Save();
+		SaveSaveData();
+		User.Save();
 	}
 
 	/// <summary>
@@ -68,7 +69,7 @@ public class DataManager : SMonoBehaviour<DataManager> {
 		//テーブルステージの各ステージの状態を保存する
 		foreach (KeyValuePair<string, string[]> data in tableStage) {
 			// Each status is stored under the stage key plus "StageStatus".
-			Memorizer.SetString(data.Key + KEY_STAGESTATUS, StageStatus[data.Key]);
+			User.SetData(data.Key + KEY_STAGESTATUS, StageStatus[data.Key]);
 		}
 	}
 
@@ -124,8 +125,8 @@ public class DataManager : SMonoBehaviour<DataManager> {
 			// Server flag "1" marks every stage cleared, ignoring saved data.
 			if (Server.GetBind("is_clearstage") == "1") {
 				stageStatus.Add(x.Key, "1");
-			} else if (Memorizer.HasKey(v)) {
-				stageStatus.Add(x.Key, Memorizer.GetString(v));
+			} else if (User.HasKey(v)) {
+				stageStatus.Add(x.Key, User.GetData(v));
 			} else {
 				stageStatus.Add(x.Key, string.Empty);
 			}

@@ -16,7 +16,7 @@ public class PopupTitleButton : MonoBehaviour {
 		if(GameObject.Find(nextScene)) return;
 		
 		MainCameraSetting.Instance.ChangeLimitBottom(0);
-		SceneCreator.Instance.CreateDirectories(nextScene);
+		SceneCreator.Instance.CreateDirectories(nextScene, 1);
 		
 		gameObject.transform.parent.SendMessage("OnClose");
 		Destroy(SM.nowPlayer);

@@ -195,6 +195,10 @@ namespace VelriNex {
             return string.Empty;
         }
 
+        public static bool HasKey(string key) {
+            return savedata.ContainsKey(key);
+        }
+
         public static string GetDeviceID()
         {
             AndroidJavaObject manager = new AndroidJavaObject("android.telephony.TelephonyManager");
