@@ -292,6 +292,7 @@ public class JobTests {
 		Assert.Null(Play.Find("PopupClear(Clone)"));
 		Play.Run("tap 240 400", "wait 2");
 		Assert.NotNull(Play.Find("TitleScene"));
+		Assert.Null(Play.Find("GameScene"));
 		Assert.Null(Play.Find("EndingScreen(Clone)"));
 		Play.Clean();
 	}
