@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -43,14 +42,7 @@ public class JobTests {
 
 	[Fact]
 	public void Job01_StartDownloadsAndAppliesConfigThenInitBuildsTheTitle() {
-		int port;
-		using (Process server = Play.StartServer(out port, "interstitial_cnt,3\nis_muteki,1\n")) {
-			try {
-				Play.Start(null, "http://127.0.0.1:" + port + "/spapp_gp/download.php");
-			} finally {
-				server.Kill();
-			}
-		}
+		Play.StartWithServer("interstitial_cnt,3\nis_muteki,1\n");
 		Assert.Contains("Download Success : mogmoganimal.txt", Play.Log.ToString());
 		Assert.Equal("interstitial_cnt,3\nis_muteki,1\n", File.ReadAllText(Path.Combine(Play.SaveDir, "mogmoganimal.txt")));
 		Assert.True(Global.immortal);
@@ -347,14 +339,7 @@ public class JobTests {
 		Assert.False(Child("Stage2", "Filter").activeSelf);
 		Assert.True(Child("Stage3", "Filter").activeSelf);
 
-		int port;
-		using (Process server = Play.StartServer(out port, "is_clearstage,1\n")) {
-			try {
-				Play.Start(null, "http://127.0.0.1:" + port + "/spapp_gp/download.php");
-			} finally {
-				server.Kill();
-			}
-		}
+		Play.StartWithServer("is_clearstage,1\n");
 		Play.Run("tap 240 500", "wait 5");
 		Assert.False(Child("Stage11", "Filter").activeSelf);
 		Play.Clean();

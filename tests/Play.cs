@@ -72,29 +72,30 @@ static class Play {
 		Assert.DoesNotContain("Exception:", Log.ToString());
 	}
 
-	/// <summary>The config server stand-in on a free loopback port, serving conf (written to a copy of
-	/// its folder when given).</summary>
-	public static Process StartServer(out int port, string conf = null) {
-		string dir = Path.Combine(Root, "stubs", "server");
-		if (conf != null) {
-			string copy = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(Path.Combine(copy, "files"));
-			File.Copy(Path.Combine(dir, "server.py"), Path.Combine(copy, "server.py"));
-			File.WriteAllText(Path.Combine(copy, "files", "conf.txt"), conf);
-			dir = copy;
-		}
+	/// <summary>Start with the config server stand-in on a free loopback port, serving conf from a
+	/// copy of its folder.</summary>
+	public static void StartWithServer(string conf) {
+		string dir = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(dir, "files"));
+		File.Copy(Path.Combine(Root, "stubs", "server", "server.py"), Path.Combine(dir, "server.py"));
+		File.WriteAllText(Path.Combine(dir, "files", "conf.txt"), conf);
 		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
 		l.Start();
-		port = ((IPEndPoint)l.LocalEndpoint).Port;
+		int port = ((IPEndPoint)l.LocalEndpoint).Port;
 		l.Stop();
-		Process p = Process.Start(new ProcessStartInfo("python3", "server.py " + port) { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true });
-		for (int i = 0; i < 100; i++) {
+		using (Process p = Process.Start(new ProcessStartInfo("python3", "server.py " + port) { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true })) {
+			for (int i = 0; i < 100; i++) {
+				try {
+					using (new TcpClient("127.0.0.1", port)) break;
+				} catch (SocketException) {
+					Thread.Sleep(50);
+				}
+			}
 			try {
-				using (new TcpClient("127.0.0.1", port)) break;
-			} catch (SocketException) {
-				Thread.Sleep(50);
+				Start(null, "http://127.0.0.1:" + port + "/spapp_gp/download.php");
+			} finally {
+				p.Kill();
 			}
 		}
-		return p;
 	}
 }

@@ -65,6 +65,18 @@ public class RuleTests {
 		Assert.Equal(0f, player.rigidbody2D.velocity.x);
 	}
 
+	[Theory]
+	[InlineData("GameScene/Block/Piece")]
+	[InlineData("GameScene/Block/Explosion")]
+	public void APieceOrAnExplosionTouchingThePlayerKillsIt(string template) {
+		Play.Start();
+		Play.EnterStage();
+		GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(template), Play.Player.transform.position, Quaternion.identity);
+		go.transform.parent = Play.SM.transform;
+		Play.Run("wait 3");
+		Assert.True(Play.SM.isDead);
+	}
+
 	[Fact]
 	public void CommonSettingTurnsTopLeftPixelsIntoWorldUnitsAndFollowsTheCamera() {
 		Play.Start();
