@@ -8,16 +8,15 @@ namespace UnityEngine {
 		public AudioClip clip;
 		public bool loop;
 		public float volume = 1f;
-		public bool mute;
 		public bool isPlaying { get; private set; }
 
 		public void Play() {
 			isPlaying = clip != null;
-			if (isPlaying && !mute) Debug.Log("Play " + (loop ? "loop " : string.Empty) + clip.name + " volume " + volume);
+			if (isPlaying) Debug.Log("Play " + (loop ? "loop " : string.Empty) + clip.name + " volume " + volume);
 		}
 		public void Stop() { isPlaying = false; }
 		public void PlayOneShot(AudioClip oneShot, float volumeScale) {
-			if (oneShot != null && !mute) Debug.Log("PlayOneShot " + oneShot.name + " volume " + volume * volumeScale);
+			if (oneShot != null) Debug.Log("PlayOneShot " + oneShot.name + " volume " + volume * volumeScale);
 		}
 	}
 }

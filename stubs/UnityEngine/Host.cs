@@ -65,7 +65,7 @@ namespace UnityEngine {
 				float t = n > 1 ? i / (float)(n - 1) : 0f;
 				Vector2 p = new Vector2(x + (x2 - x) * t, Screen.height - (y + (y2 - y) * t));
 				TouchPhase phase = i == 0 ? TouchPhase.Began : (p == last ? TouchPhase.Stationary : TouchPhase.Moved);
-				Input.touches = new[] { new Touch { position = p, phase = phase, deltaPosition = p - last } };
+				Input.touches = new[] { new Touch { position = p, phase = phase } };
 				last = p;
 				Frame();
 			}
@@ -108,7 +108,6 @@ namespace UnityEngine {
 		public static void Reset() {
 			World.Clear();
 			Time.timeScale = 1f;
-			Time.time = 0f;
 			Input.touches = new Touch[0];
 			Input.key = null;
 			Physics2D.Reset();
@@ -118,13 +117,11 @@ namespace UnityEngine {
 	public static class Time {
 		public static float deltaTime;
 		public static float timeScale = 1f;
-		public static float time;
 		public static int frameCount;
 	}
 
 	public static class Debug {
 		public static void Log(object message) { Write(message == null ? "Null" : message.ToString()); }
-		public static void LogWarning(object message) { Write("Warning: " + message); }
 		public static void LogError(object message) { Write("Error: " + message); }
 		public static void LogException(Exception e) { Write("Exception: " + e); }
 		static void Write(string s) {
@@ -174,9 +171,7 @@ namespace UnityEngine {
 	public enum KeyCode { None = 0, Escape = 27, A = 97, S = 115, Z = 122 }
 
 	public struct Touch {
-		public int fingerId;
 		public Vector2 position;
-		public Vector2 deltaPosition;
 		public TouchPhase phase;
 	}
 
@@ -188,12 +183,10 @@ namespace UnityEngine {
 		public static int touchCount { get { return touches.Length; } }
 		public static Touch GetTouch(int index) { return touches[index]; }
 		public static Vector3 mousePosition { get { return touches.Length > 0 ? (Vector3)touches[0].position : Vector3.zero; } }
-		public static bool GetMouseButton(int button) { return button == 0 && touches.Length > 0 && touches[0].phase != TouchPhase.Ended; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && touches.Length > 0 && touches[0].phase == TouchPhase.Began; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && touches.Length > 0 && touches[0].phase == TouchPhase.Ended; }
 		public static bool GetKey(string name) { return key != null && key == name; }
 		public static bool GetKey(KeyCode code) { return GetKey(code.ToString().ToLowerInvariant()); }
 		public static bool GetKeyDown(string name) { return GetKey(name) && keyFrames == 0; }
-		public static bool GetKeyDown(KeyCode code) { return GetKey(code) && keyFrames == 0; }
 	}
 }

@@ -49,7 +49,6 @@ namespace UnityEngine {
 		public string error { get { return done ? failure : null; } }
 		public bool isDone { get { return done; } }
 		public string text { get { return done ? Encoding.UTF8.GetString(body) : string.Empty; } }
-		public byte[] bytes { get { return body; } }
 	}
 
 	public class AndroidJavaObject {

@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine {
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -31,10 +30,7 @@ namespace UnityEngine {
 		public override int GetHashCode() { return base.GetHashCode(); }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-		public static Object Instantiate(Object original) {
-			if (original is Component) return Cloner.Clone(((Component)original).gameObject, null).GetComponent(original.GetType());
-			return Cloner.Clone((GameObject)original, null);
-		}
+		public static Object Instantiate(Object original) { return Cloner.Clone((GameObject)original, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
 			GameObject copy = Cloner.Clone((GameObject)original, position);
 			copy.transform.rotation = rotation;
@@ -132,7 +128,7 @@ namespace UnityEngine {
 		internal GameObject owner;
 
 		public GameObject gameObject { get { return owner; } }
-		public virtual Transform transform { get { return owner.transform; } }
+		public Transform transform { get { return owner.transform; } }
 		public string tag { get { return owner.tag; } set { owner.tag = value; } }
 		public override string name { get { return owner.name; } set { owner.name = value; } }
 		public Rigidbody2D rigidbody2D { get { return GetComponent<Rigidbody2D>(); } }
@@ -172,8 +168,6 @@ namespace UnityEngine {
 		public Vector3 localPosition;
 		public Vector3 localScale = Vector3.one;
 		public Quaternion rotation = Quaternion.identity;
-
-		public override Transform transform { get { return this; } }
 
 		public Vector3 lossyScale {
 			get {
@@ -221,7 +215,6 @@ namespace UnityEngine {
 
 		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
 		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 		public Transform Find(string childName) { return children.FirstOrDefault(c => c.name == childName); }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 	}

@@ -44,14 +44,10 @@ namespace UnityEngine {
 	public class Collision2D {
 		public GameObject gameObject;
 		public Collider2D collider;
-		public Rigidbody2D rigidbody;
-		public Transform transform { get { return gameObject.transform; } }
 	}
 
 	public struct RaycastHit2D {
 		public Collider2D collider;
-		public Vector2 point;
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
 	}
 
 	public struct LayerMask {
@@ -95,10 +91,7 @@ namespace UnityEngine {
 				Vector2 min, max;
 				col.Bounds(out min, out max);
 				if (origin.x < min.x || origin.x > max.x || origin.y < min.y || origin.y > max.y) continue;
-				if (hit.collider == null || col.transform.position.z < hit.collider.transform.position.z) {
-					hit.collider = col;
-					hit.point = origin;
-				}
+				if (hit.collider == null || col.transform.position.z < hit.collider.transform.position.z) hit.collider = col;
 			}
 			return hit;
 		}
@@ -143,8 +136,8 @@ namespace UnityEngine {
 					}
 					string name = fresh ? "OnCollisionEnter2D" : "OnCollisionStay2D";
 					messages.Add(() => {
-						Send(a, b, name, new Collision2D { gameObject = b.gameObject, collider = b, rigidbody = rb });
-						Send(b, a, name, new Collision2D { gameObject = a.gameObject, collider = a, rigidbody = ra });
+						Send(a, b, name, new Collision2D { gameObject = b.gameObject, collider = b });
+						Send(b, a, name, new Collision2D { gameObject = a.gameObject, collider = a });
 					});
 				}
 			}

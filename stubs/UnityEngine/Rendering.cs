@@ -5,15 +5,14 @@ using System;
 using System.Linq;
 
 namespace UnityEngine {
-	public enum TextureFormat { ARGB32, RGBA32, RGB24 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum TextureFormat { ARGB32 }
+	public enum FilterMode { Point, Trilinear }
 
 	public class Material : Object {
 		public Color color = Color.white;
 	}
 
 	public class Renderer : Component {
-		public bool enabled = true;
 		[NonSerialized] Material ownMaterial;
 		/// <summary>Each renderer gets its own material, as Unity's renderer.material does.</summary>
 		public Material material {
@@ -48,11 +47,9 @@ namespace UnityEngine {
 
 	public class Sprite : Object {
 		public Rect rect;
-		public Vector2 pivot;
-		public Texture2D texture;
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) {
-			return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture.name };
+			return new Sprite { rect = rect, name = texture.name };
 		}
 	}
 

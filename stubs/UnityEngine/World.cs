@@ -104,7 +104,6 @@ namespace UnityEngine {
 
 		internal static void Frame() {
 			Time.deltaTime = Time.timeScale / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30);
-			Time.time += Time.deltaTime;
 			foreach (Behaviour b in ActiveBehaviours().ToArray()) {
 				if (b.started || b.destroyed || !b.enabledFlag) continue;
 				b.started = true;
