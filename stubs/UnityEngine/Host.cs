@@ -37,6 +37,15 @@ namespace UnityEngine {
 		public static bool Execute(string line) {
 			string[] a = line.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
 			if (a.Length == 0 || a[0].StartsWith("#")) return true;
+			try {
+				return Command(a);
+			} catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is OverflowException) {
+				Debug.LogError("Bad command: " + line);
+				return true;
+			}
+		}
+
+		static bool Command(string[] a) {
 			switch (a[0]) {
 			case "wait": Frames(Int(a, 1)); break;
 			case "tap": Touch(Float(a, 1), Float(a, 2), 1, Float(a, 1), Float(a, 2)); break;
@@ -49,7 +58,7 @@ namespace UnityEngine {
 				break;
 			case "dump": Out.Write(Dump()); Out.Flush(); break;
 			case "quit": Quit(); return false;
-			default: Debug.LogError("Unknown command: " + line); break;
+			default: Debug.LogError("Unknown command: " + string.Join(" ", a)); break;
 			}
 			return true;
 		}
