@@ -31,7 +31,7 @@ static class Play {
 	}
 
 	/// <summary>A fresh world and save folder; the config request goes to url (a closed loopback
-	/// port when none is given) and the game runs until Init has built the title.</summary>
+	/// port when none is given) and the game runs in real time until Init has built the title.</summary>
 	public static void Start(string saveDir = null, string url = null) {
 		Host.Reset();
 		ServerManager.instance = null;
@@ -45,10 +45,9 @@ static class Play {
 		Log = new StringWriter();
 		Host.Out = Log;
 		Application.LoadLevel("Title");
-		for (int i = 0; i < 2000 && GameObject.Find("TitleScene") == null; i++) {
-			Host.Frame();
-			Thread.Sleep(2);
-		}
+		Host.RealTime = true;
+		for (int i = 0; i < 300 && GameObject.Find("TitleScene") == null; i++) Host.Frame();
+		Host.RealTime = false;
 		Run("wait 5");
 	}
 
