@@ -105,7 +105,11 @@ namespace UnityEngine {
 			else if (key == "scale") go.transform.localScale = (Vector3)Convert(value, typeof(Vector3));
 		}
 
+		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
+
 		static Type FindType(string name, string file) {
+			Type known;
+			if (types.TryGetValue(name, out known)) return known;
 			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies()) {
 				Type t;
 				try {
@@ -113,7 +117,7 @@ namespace UnityEngine {
 				} catch (ReflectionTypeLoadException) {
 					continue;
 				}
-				if (t != null) return t;
+				if (t != null) return types[name] = t;
 			}
 			throw new InvalidDataException(file + ": no component type " + name);
 		}
