@@ -1,5 +1,5 @@
 // Stand-in for the Unity player as a host: the scenes the host registers, the frame loop driven by
-// commands (wait, tap, hold, key, dump, quit), and Time, Input, Debug, Application, Screen,
+// commands (wait, tap, hold, key, dump, pause, quit), and Time, Input, Debug, Application, Screen,
 // QualitySettings and SystemInfo as the game reads them.
 using System;
 using System.Collections.Generic;
@@ -57,6 +57,10 @@ namespace UnityEngine {
 				Input.keyFrames = 0;
 				break;
 			case "dump": Out.Write(Dump()); Out.Flush(); break;
+			case "pause":
+				World.SendToAll("OnApplicationPause", true);
+				World.SendToAll("OnApplicationPause", false);
+				break;
 			case "quit": Quit(); return false;
 			default: Debug.LogError("Unknown command: " + string.Join(" ", a)); break;
 			}
@@ -176,8 +180,8 @@ namespace UnityEngine {
 		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public enum KeyCode { None = 0, Escape = 27, A = 97, S = 115, Z = 122 }
+	public enum TouchPhase { Began, Moved, Stationary, Ended }
+	public enum KeyCode { Escape = 27 }
 
 	public struct Touch {
 		public Vector2 position;

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's WWW, WWWForm and AndroidJavaObject. WWW sends a real HTTP POST in
 // the background through the machine's client (Mono honours http_proxy). There is no Java VM here:
-// AndroidJavaObject answers TelephonyManager.getDeviceId with the device id and throws for the rest.
+// AndroidJavaObject's calls throw.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -54,9 +54,6 @@ namespace UnityEngine {
 	public class AndroidJavaObject {
 		readonly string className;
 		public AndroidJavaObject(string className, params object[] args) { this.className = className; }
-		public T Call<T>(string methodName, params object[] args) {
-			if (className == "android.telephony.TelephonyManager" && methodName == "getDeviceId") return (T)(object)SystemInfo.deviceUniqueIdentifier;
-			throw new NotSupportedException("No Java VM here: " + className + "." + methodName);
-		}
+		public T Call<T>(string methodName, params object[] args) { throw new NotSupportedException("No Java VM here: " + className + "." + methodName); }
 	}
 }

@@ -8,7 +8,6 @@ using System.Linq;
 namespace UnityEngine {
 	public class Rigidbody2D : Component {
 		public Vector2 velocity;
-		public float mass = 1f;
 		public float gravityScale = 1f;
 		public bool isKinematic;
 		[NonSerialized] internal Vector2 force;
@@ -24,7 +23,6 @@ namespace UnityEngine {
 
 	public class BoxCollider2D : Collider2D {
 		public Vector2 size = Vector2.one;
-		public Vector2 center;
 
 		/// <summary>A collider added to an object takes the size of its sprite (pixels / 100).</summary>
 		internal override void OnAdded() {
@@ -34,7 +32,7 @@ namespace UnityEngine {
 
 		internal override void Bounds(out Vector2 min, out Vector2 max) {
 			Vector3 s = transform.lossyScale;
-			Vector2 c = (Vector2)transform.position + new Vector2(center.x * s.x, center.y * s.y);
+			Vector2 c = transform.position;
 			Vector2 half = new Vector2(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y)) / 2f;
 			min = c - half;
 			max = c + half;
@@ -43,7 +41,6 @@ namespace UnityEngine {
 
 	public class Collision2D {
 		public GameObject gameObject;
-		public Collider2D collider;
 	}
 
 	public struct RaycastHit2D {
@@ -102,7 +99,7 @@ namespace UnityEngine {
 				if (!go.activeInHierarchy) continue;
 				Rigidbody2D rb = go.GetComponent<Rigidbody2D>();
 				if (rb == null) continue;
-				if (!rb.isKinematic) rb.velocity += (gravity * rb.gravityScale + rb.force / rb.mass) * dt;
+				if (!rb.isKinematic) rb.velocity += (gravity * rb.gravityScale + rb.force) * dt;
 				rb.force = Vector2.zero;
 				go.transform.position += (Vector3)(rb.velocity * dt);
 			}
@@ -136,8 +133,8 @@ namespace UnityEngine {
 					}
 					string name = fresh ? "OnCollisionEnter2D" : "OnCollisionStay2D";
 					messages.Add(() => {
-						Send(a, b, name, new Collision2D { gameObject = b.gameObject, collider = b });
-						Send(b, a, name, new Collision2D { gameObject = a.gameObject, collider = a });
+						Send(a, b, name, new Collision2D { gameObject = b.gameObject });
+						Send(b, a, name, new Collision2D { gameObject = a.gameObject });
 					});
 				}
 			}

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine {
 	public enum TextureFormat { ARGB32 }
-	public enum FilterMode { Point, Trilinear }
+	public enum FilterMode { Trilinear }
 
 	public class Material : Object {
 		public Color color = Color.white;
@@ -15,10 +15,7 @@ namespace UnityEngine {
 	public class Renderer : Component {
 		[NonSerialized] Material ownMaterial;
 		/// <summary>Each renderer gets its own material, as Unity's renderer.material does.</summary>
-		public Material material {
-			get { return ownMaterial ?? (ownMaterial = new Material()); }
-			set { ownMaterial = value; }
-		}
+		public Material material { get { return ownMaterial ?? (ownMaterial = new Material()); } }
 	}
 
 	public class SpriteRenderer : Renderer {

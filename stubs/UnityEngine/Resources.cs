@@ -2,11 +2,11 @@
 // "/Resources/": TextAsset from .txt/.csv, Sprite from .png (size from the PNG header), AudioClip
 // from .wav, and GameObject from a .prefab written in this stand-in's own plain-text format:
 //
-//   - Name tag=MainCamera layer=Block active=0 pos=x,y,z scale=x,y,z   an object (tabs nest it)
+//   - Name tag=MainCamera layer=Block active=0 pos=x,y,z               an object (tabs nest it)
 //   	TypeName field=value field.sub=value ...                          a component of the object above
 //   	- Child ...                                                       a child object
 //
-// Values: numbers, 0/1 or true/false, "quoted text", x,y[,z[,w]] for vectors and colours, a,b for
+// Values: numbers, 0/1 or true/false, "quoted text", x,y[,z] for vectors, a,b for
 // arrays, @Resources/path for another resource, #Child/Path for an object in the same prefab.
 // A missing resource loads as null. A loaded prefab is an asset: it gets no messages.
 using System;
@@ -102,7 +102,6 @@ namespace UnityEngine {
 			else if (key == "layer") go.layer = LayerMask.NameToLayer(value);
 			else if (key == "active") go.activeSelfFlag = value == "1" || value == "true";
 			else if (key == "pos") go.transform.localPosition = (Vector3)Convert(value, typeof(Vector3));
-			else if (key == "scale") go.transform.localScale = (Vector3)Convert(value, typeof(Vector3));
 		}
 
 		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
@@ -163,12 +162,9 @@ namespace UnityEngine {
 			if (value.StartsWith("@")) return Resources.Load(value.Substring(1), type);
 			if (type == typeof(string)) return value;
 			if (type == typeof(bool)) return value == "1" || value == "true";
-			if (type.IsEnum) return Enum.Parse(type, value);
 			float[] n = value.Split(',').Select(s => float.Parse(s, c)).ToArray();
 			if (type == typeof(Vector2)) return new Vector2(n[0], n[1]);
 			if (type == typeof(Vector3)) return new Vector3(n[0], n[1], n[2]);
-			if (type == typeof(Color)) return new Color(n[0], n[1], n[2], n.Length > 3 ? n[3] : 1f);
-			if (type == typeof(Rect)) return new Rect(n[0], n[1], n[2], n[3]);
 			return System.Convert.ChangeType(value, type, c);
 		}
 	}

@@ -224,7 +224,7 @@ namespace UnityEngine {
 			for (Type t = src.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					if (f.IsNotSerialized || f.IsInitOnly) continue;
-					if (!engine && !f.IsPublic && f.GetCustomAttributes(typeof(SerializeField), true).Length == 0) continue;
+					if (!engine && !f.IsPublic) continue;
 					f.SetValue(dst, CopyValue(f.GetValue(src), map));
 				}
 			}
@@ -241,12 +241,6 @@ namespace UnityEngine {
 			if (a != null) {
 				Array n = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
 				for (int i = 0; i < a.Length; i++) n.SetValue(CopyValue(a.GetValue(i), map), i);
-				return n;
-			}
-			IList list = v as IList;
-			if (list != null) {
-				IList n = (IList)Activator.CreateInstance(v.GetType());
-				foreach (object x in list) n.Add(CopyValue(x, map));
 				return n;
 			}
 			if (!v.GetType().IsSerializable) return v;
