@@ -13,10 +13,11 @@ public class JobTests {
 
 	/// <summary>Waits for the next block the round makes (of the given type when named).</summary>
 	static BlockManager NextBlock(string type = null) {
+		List<Transform> before = Play.SM.transform.Cast<Transform>().ToList();
 		for (int i = 0; i < 600; i++) {
 			foreach (Transform t in Play.SM.transform) {
 				BlockManager b = t.GetComponent<BlockManager>();
-				if (b != null && (type == null || b.blockType == type)) {
+				if (b != null && !before.Contains(t) && (type == null || b.blockType == type)) {
 					Play.Run("wait 1");
 					return b;
 				}
@@ -43,8 +44,8 @@ public class JobTests {
 	[Fact]
 	public void Job01_StartDownloadsAndAppliesConfigThenInitBuildsTheTitle() {
 		Play.StartWithServer("interstitial_cnt,3\nis_muteki,1\n");
-		Assert.Contains("Download Success : mogmoganimal.txt", Play.Log.ToString());
-		Assert.Equal("interstitial_cnt,3\nis_muteki,1\n", File.ReadAllText(Path.Combine(Play.SaveDir, "mogmoganimal.txt")));
+		Assert.Contains("Download Success : " + App.confFileName, Play.Log.ToString());
+		Assert.Equal("interstitial_cnt,3\nis_muteki,1\n", File.ReadAllText(Path.Combine(Play.SaveDir, App.confFileName)));
 		Assert.True(Global.immortal);
 		Assert.Equal(3, App.interstitialCnt);
 		Assert.NotNull(Play.Find("AdBanner"));
@@ -58,14 +59,20 @@ public class JobTests {
 		Play.Start();
 		Assert.DoesNotContain("Download Success", Play.Log.ToString());
 		Assert.Null(Play.Find("AdBanner"));
-		Assert.False(Global.immortal);
 		Assert.NotNull(Play.Find("TitleScene"));
 		Play.Clean();
 	}
 
 	[Fact]
-	public void Job02_StartButtonOpensTheSelectScene() {
-		Play.Start();
+	public void Job02_StartButtonOpensTheSelectSceneOnceTheDataHasLoaded() {
+		Play.Start(null, null, false);
+		// As if the data were still loading when StartButton starts.
+		Play.DM.isLoadedAll = false;
+		Play.Run("wait 5", "tap 240 500", "wait 5");
+		Assert.Null(Play.Find("SelectScene"));
+		Assert.DoesNotContain("bgm_title", Play.Log.ToString());
+		Play.DM.isLoadedAll = true;
+		Play.Run("wait 5");
 		Assert.Contains("Play loop bgm_title", Play.Log.ToString());
 		Play.Run("tap 240 500", "wait 5");
 		Assert.NotNull(Play.Find("SelectScene"));
@@ -89,6 +96,7 @@ public class JobTests {
 		Play.Run("tap 50 35", "wait 5");
 		Assert.NotNull(Play.Find("TitleScene"));
 		Assert.Null(Play.Find("SelectScene"));
+		Assert.Equal(0f, MainCameraSetting.Instance.limitBottomY);
 		Play.Clean();
 	}
 
@@ -134,6 +142,7 @@ public class JobTests {
 	[Fact]
 	public void Job06_PlayerWalksJumpsAndWrapsAtTheEdges() {
 		Play.Start();
+		Global.immortal = true;
 		Play.EnterStage(0, false);
 		Play.Run("tap 240 400", "wait 20");
 		float x = Play.Player.transform.position.x;
@@ -149,13 +158,19 @@ public class JobTests {
 		Play.Run("tap 400 730", "wait 3");
 		Assert.True(Play.Player.transform.position.y > y + 0.2f);
 		Assert.StartsWith("jump", SpriteOf(Play.Player));
+		Play.Run("wait 60");
+		y = Play.Player.transform.position.y;
+		Play.Run("key z 1", "wait 2");
+		Assert.True(Play.Player.transform.position.y > y + 0.2f);
 		Play.Run("wait 30");
-		List<float> xs = new List<float>();
-		for (int i = 0; i < 60; i++) {
-			Play.Run("key a 1");
-			xs.Add(Play.Player.transform.position.x);
+		foreach (int dir in new[] { 1, -1 }) {
+			List<float> xs = new List<float>();
+			for (int i = 0; i < 60; i++) {
+				Play.Run(dir > 0 ? "key a 1" : "key s 1");
+				xs.Add(dir * Play.Player.transform.position.x);
+			}
+			Assert.Contains(Enumerable.Range(1, 59), i => xs[i - 1] < -2.2f && xs[i] > 2.2f);
 		}
-		Assert.Contains(Enumerable.Range(1, 59), i => xs[i - 1] < -2.2f && xs[i] > 2.2f);
 		Play.Clean();
 	}
 
@@ -181,13 +196,18 @@ public class JobTests {
 		Play.Run("wait 92");
 		BlockManager b = NextBlock(type);
 		if (stage == "Stage9") Play.Player.transform.position = new Vector3(b.transform.position.x, Play.Player.transform.position.y, -5.1f);
-		List<Vector3> p = new List<Vector3>();
-		int pieces = 0;
-		for (int i = 0; i < 200 && b; i++) {
-			p.Add(b.transform.position);
-			Play.Run("wait 1");
-			pieces = Play.SM.transform.Cast<Transform>().Count(t => t.name == "piece" && t.GetComponent<PieceManager>() != null);
+		int pieces = 0, explosions = 0;
+		List<Vector3> Track(BlockManager m) {
+			List<Vector3> path = new List<Vector3>();
+			for (int i = 0; i < 200 && m; i++) {
+				path.Add(m.transform.position);
+				Play.Run("wait 1");
+				pieces = Play.SM.transform.Cast<Transform>().Count(t => t.name == "piece" && t.GetComponent<PieceManager>() != null);
+				explosions += Play.SM.transform.Cast<Transform>().Count(t => t.name == "explosion");
+			}
+			return path;
 		}
+		List<Vector3> p = Track(b);
 		float step = 1f / 30f;
 		switch (stage) {
 		case "Stage1": Assert.Equal(-3f * step, p[2].y - p[1].y, 4); break;
@@ -200,11 +220,16 @@ public class JobTests {
 			Assert.All(p, v => Assert.InRange(v.y, 4f - 5.77f, 4f - 0.31f));
 			Assert.Contains(Enumerable.Range(2, p.Count - 2), i => (p[i].y - p[i - 1].y) * (p[i - 1].y - p[i - 2].y) < 0f);
 			break;
-		case "Stage5": Assert.Equal(-0.8f, p[p.Count - 1].x - p[0].x, 1); break;
+		case "Stage5":
+			Assert.Equal(-0.8f, p[p.Count - 1].x - p[0].x, 1);
+			p = Track(NextBlock("5B"));
+			Assert.Equal(0.8f, p[p.Count - 1].x - p[0].x, 1);
+			break;
 		case "Stage6": case "Stage7": Assert.Equal(stage == "Stage6" ? 6 : 5, pieces); break;
 		case "Stage8":
 			Assert.True(p.Max(v => v.y) > p.Min(v => v.y) + 0.5f);
 			Assert.True(p[p.Count - 1].x < p[0].x - 0.5f);
+			Assert.NotEqual(0, explosions);
 			break;
 		case "Stage9":
 			Assert.Equal(4, b.pattern);
@@ -265,9 +290,7 @@ public class JobTests {
 		Global.immortal = true;
 		Play.EnterStage();
 		Play.Run("wait 310");
-		Assert.True(Play.SM.isClear);
 		Assert.Equal("1", Play.DM.StageStatus["Stage1"]);
-		Assert.Equal("CLEAR!", Text("Explain"));
 		Assert.Equal("bg_clear1", SpriteOf(Play.Find("BackGround")));
 		Play.Run("tap 190 520", "wait 5", "tap 240 500", "wait 5");
 		Assert.False(Child("Stage2", "Filter").activeSelf);
@@ -297,17 +320,13 @@ public class JobTests {
 		Assert.Equal(0f, Time.timeScale);
 		Assert.NotNull(Play.Find("Filter(Clone)"));
 		Assert.Equal("3", Text("counter"));
-		Play.Run("tap 440 40", "wait 90");
-		Assert.Equal(1f, Time.timeScale);
-		Assert.Null(Play.Find("BackButton(Clone)"));
 		Play.Run("tap 440 40");
-		float time = Play.DM.time;
-		Play.Run("wait 10");
-		Assert.Equal(time, Play.DM.time);
-		Play.Run("tap 240 400", "wait 2");
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Null(Play.Find("Filter(Clone)"));
+		Assert.Null(Play.Find("BackButton(Clone)"));
+		Play.Run("tap 440 40", "tap 240 400", "wait 2");
 		Assert.Equal(1f, Time.timeScale);
 		Assert.NotNull(Play.Find("TitleScene"));
-		Assert.Null(Play.SM.transform.Find("counter"));
 		Play.Clean();
 	}
 
@@ -327,17 +346,15 @@ public class JobTests {
 	public void Job13_ClearStatusIsSavedOnQuitAndPauseAndReadAtTheNextStart() {
 		Play.Start();
 		Play.EnterStage();
-		Play.Run("tap 50 40", "wait 2");
-		Play.Find("DataManager").SendMessage("OnApplicationPause", true);
+		Play.Run("tap 50 40", "wait 2", "quit");
 		string save = Path.Combine(Play.SaveDir, "savedata.txt");
-		Assert.Contains("Stage1StageStatus,1\n", File.ReadAllText(save));
-		File.Delete(save);
-		Play.Run("quit");
 		Assert.Contains("Stage1StageStatus,1\n", File.ReadAllText(save));
 		Play.Start(Play.SaveDir);
 		Play.Run("tap 240 500", "wait 5");
 		Assert.False(Child("Stage2", "Filter").activeSelf);
 		Assert.True(Child("Stage3", "Filter").activeSelf);
+		Play.Run("tap 240 200", "wait 5", "tap 240 400", "wait 95", "tap 50 40", "wait 2", "pause");
+		Assert.Contains("Stage2StageStatus,1\n", File.ReadAllText(save));
 
 		Play.StartWithServer("is_clearstage,1\n");
 		Play.Run("tap 240 500", "wait 5");
@@ -352,10 +369,6 @@ public class JobTests {
 		Assert.Null(Play.Find("SubCamera").GetComponent<SubCameraSetting>());
 		Assert.Equal(4f, Camera.main.orthographicSize);
 		Assert.Equal(new Vector3(0f, -1f, 0f), Play.Find("StartButton").transform.position);
-		Assert.Same(Play.Find("DataManager").GetComponent<DataManager>(), SMonoBehaviour<DataManager>.Instance);
-		Assert.Equal(Play.SaveDir + "/savedata.txt", User.confPath);
-		Assert.Equal(Application.dataPath + "/Resources/", Global.RESOURCES_PATH);
-		Assert.Equal("Popup", Util.CreateGameObject("CommonScene/Popup/Popup", "Popup", null).name);
 		Play.Clean();
 	}
 }

@@ -31,8 +31,9 @@ static class Play {
 	}
 
 	/// <summary>A fresh world and save folder; the config request goes to url (a closed loopback
-	/// port when none is given) and the game runs in real time until Init has built the title.</summary>
-	public static void Start(string saveDir = null, string url = null) {
+	/// port when none is given) and the game runs in real time until Init has built the title, then
+	/// five frames more unless settle is false.</summary>
+	public static void Start(string saveDir = null, string url = null, bool settle = true) {
 		Host.Reset();
 		ServerManager.instance = null;
 		Global.immortal = false;
@@ -48,7 +49,7 @@ static class Play {
 		Host.RealTime = true;
 		for (int i = 0; i < 300 && GameObject.Find("TitleScene") == null; i++) Host.Frame();
 		Host.RealTime = false;
-		Run("wait 5");
+		if (settle) Run("wait 5");
 	}
 
 	public static void Run(params string[] commands) {

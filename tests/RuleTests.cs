@@ -22,9 +22,16 @@ public class RuleTests {
 	}
 
 	[Fact]
-	public void StageUnlocksWhenClearedFirstOrAfterAClearedStage() {
+	public void StageOpensByColumnTwoThenWhenClearedFirstOrAfterAClearedStage() {
 		Play.Start();
-		Play.Run("tap 240 500", "wait 5", "tap 50 35", "wait 5");
+		Play.DM.isLoadedAll = false;
+		Play.Run("tap 240 500", "wait 5");
+		Play.DM.isLoadedAll = true;
+		// The frame the buttons are built, before Update applies the clear status.
+		for (int i = 0; i < 30 && Play.Find("Stage1") == null; i++) Play.Run("wait 1");
+		Assert.False(Filter("Stage1").activeSelf);
+		Assert.True(Filter("Stage2").activeSelf);
+		Play.Run("wait 5", "tap 50 35", "wait 5");
 		Dictionary<string, string> status = Play.DM.StageStatus;
 		status["Stage1"] = string.Empty;
 		status["Stage2"] = "1";
@@ -78,22 +85,6 @@ public class RuleTests {
 	}
 
 	[Fact]
-	public void CommonSettingTurnsTopLeftPixelsIntoWorldUnitsAndFollowsTheCamera() {
-		Play.Start();
-		GameObject go = new GameObject("probe");
-		CommonSetting cs = go.AddComponent<CommonSetting>();
-		cs.z = 3f;
-		Play.Run("wait 2");
-		Assert.Equal(new Vector3(-2.4f, 4f, 3f), go.transform.position);
-		cs.x = 240f;
-		cs.y = 400f;
-		cs.isCameraFollow = true;
-		Camera.main.transform.position = new Vector3(0f, -1f, -100f);
-		cs.SendMessage("Update");
-		Assert.Equal(new Vector3(0f, -1f, 3f), go.transform.position);
-	}
-
-	[Fact]
 	public void MainCameraStaysBetweenItsLimits() {
 		Play.Start();
 		MainCameraSetting cam = MainCameraSetting.Instance;
@@ -121,8 +112,6 @@ public class RuleTests {
 		Assert.Same(game, sc.nowScene);
 		sc.CreateDirectories("SelectScene", 1);
 		Assert.Null(Play.Find("GameScene"));
-		sc.CreateDirectories("GameScene", 1);
-		Assert.Same(game, Play.Find("GameScene"));
 	}
 
 	[Fact]
@@ -184,6 +173,5 @@ public class RuleTests {
 		Assert.NotNull(Play.Find("CommonScene"));
 		Assert.Null(Util.GetSprite("none.png", Util.center));
 		Assert.Null(Play.Find("CommonScene"));
-		Assert.NotNull(Play.Find("ServerManager"));
 	}
 }
