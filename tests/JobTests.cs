@@ -87,6 +87,11 @@ public class JobTests {
 		for (int i = 1; i <= 11; i++) Assert.Equal("ステージ" + i, Child("Stage" + i, "Text").GetComponent<TextMesh>().text);
 		Assert.False(Child("Stage1", "Filter").activeSelf);
 		Assert.True(Child("Stage2", "Filter").activeSelf);
+		// A touch on empty space, where the raycast hits nothing.
+		GameObject board = Play.Find("WhiteBoard");
+		board.SetActive(false);
+		Play.Run("tap 20 780");
+		board.SetActive(true);
 		Vector3 arrow = Play.Find("ScrollAllow").transform.localScale;
 		Play.Run("hold 450 750 30 450 100", "wait 30");
 		Assert.InRange(Camera.main.transform.position.y, -4f, -1f);

@@ -187,8 +187,8 @@ public class InputManager : SMonoBehaviour<InputManager> {
     		hit = new RaycastHit2D();
 			r = Camera.main.ScreenPointToRay(TouchPosition(0)[0]);
 			hit = Physics2D.Raycast(r.origin, r.direction);
-			Debug.Log(hit.collider.gameObject.name);
-			if (hit.collider.gameObject.name != targetName) {
+			if (hit.collider != null) {Debug.Log(hit.collider.gameObject.name);}
+			if (hit.collider == null || hit.collider.gameObject.name != targetName) {
 				isTouching = false;
 			}
 		}
@@ -230,7 +230,7 @@ public class InputManager : SMonoBehaviour<InputManager> {
 	    		hit = new RaycastHit2D();
 				r = Camera.main.ScreenPointToRay(TouchPosition(0)[i]);
 				hit = Physics2D.Raycast(r.origin, r.direction);
-				if (hit.collider.gameObject.name != touchingName1 && hit.collider.gameObject.name != touchingName2) {
+				if (hit.collider == null || (hit.collider.gameObject.name != touchingName1 && hit.collider.gameObject.name != touchingName2)) {
 					isTouchingObject[i] = false;
 				}
 			}		
