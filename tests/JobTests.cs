@@ -167,6 +167,7 @@ public class JobTests {
 		y = Play.Player.transform.position.y;
 		Play.Run("key z 1", "wait 2");
 		Assert.True(Play.Player.transform.position.y > y + 0.2f);
+		Assert.Equal(1, Play.Player.GetComponent<Player>().jumpCount);
 		Play.Run("wait 30");
 		foreach (int dir in new[] { 1, -1 }) {
 			List<float> xs = new List<float>();

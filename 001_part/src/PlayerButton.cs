@@ -15,16 +15,16 @@ public class PlayerButton : MonoBehaviour {
 
     void Update() {
 
-        // Every PlayerButton instance polls the keys, so three buttons send three calls per frame.
-        if (Input.GetKey("a")) {
+        // Each key is forwarded by its own button only, so a key sends one call per frame.
+        if (Input.GetKey("a") && gameObject.name == "LeftButton") {
             PM.OnLeftButton();
         }
 
-        if (Input.GetKey("s")) {
+        if (Input.GetKey("s") && gameObject.name == "RightButton") {
             PM.OnRightButton();
         }
 
-        if (Input.GetKeyDown("z")) {
+        if (Input.GetKeyDown("z") && gameObject.name == "JumpButton") {
             PM.OnJumpButton();
         }	
 
