@@ -112,6 +112,20 @@ public class RuleTests {
 		Assert.Same(game, sc.nowScene);
 		sc.CreateDirectories("SelectScene", 1);
 		Assert.Null(Play.Find("GameScene"));
+
+		// A prefab two folders below the scene root loads from the whole path.
+		string data = Path.Combine(Play.SaveDir, "data");
+		Directory.CreateDirectory(Path.Combine(data, "Resources/Nest/A/B"));
+		File.WriteAllText(Path.Combine(data, "Resources/Nest/A/B/Deep.prefab"), "- Deep\n");
+		string dataPath = Application.dataPath;
+		Application.dataPath = data;
+		sc.dirList = new TextAsset { text = "Nest/A\nNest/A/B\nNest/A/B/Deep.prefab\n" };
+		try {
+			sc.CreateDirectories("Nest", 0);
+		} finally {
+			Application.dataPath = dataPath;
+		}
+		Assert.NotNull(Play.Find("Deep"));
 	}
 
 	[Fact]

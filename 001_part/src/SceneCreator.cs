@@ -111,7 +111,7 @@ public class SceneCreator : SMonoBehaviour<SceneCreator> {
 				GameObject tmp = new GameObject();
 				tmp.transform.parent = parent.transform;
 				tmp.name = fName;
-				CreateDirectories_(fName, tmp, targetList01.ToArray(), dir + "/" + fName);
+				CreateDirectories_(fName, tmp, targetList01.ToArray(), relativePath + "/" + fName);
 			}
 		}
 	}
