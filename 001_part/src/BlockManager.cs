@@ -50,14 +50,15 @@ public class BlockManager : MonoBehaviour {
     public float angle;
     public float fixRadian;
     /// <summary>
-    /// A field initializer calls Random.Range at construction time, which Unity does not allow
-    /// outside the main thread and flags at load. Each block gets its own rate in the range 1 to 2.
+    /// Set in Start, since Unity does not allow Random.Range in a field initializer. Each block
+    /// gets its own rate in the range 1 to 2.
     /// </summary>
-    float angluerVelocity = UnityEngine.Random.Range(1f, 2f);
+    float angluerVelocity;
 
     float timer;
 
     void Start() {
+        angluerVelocity = UnityEngine.Random.Range(1f, 2f);
         if (isAutoAddBoxCollision) {
             if (gameObject.GetComponent<BoxCollider2D>() != null) {
                 Destroy(gameObject.GetComponent<BoxCollider2D>());
