@@ -304,9 +304,9 @@ public class BlockManager : MonoBehaviour {
     }
 
     void MoveStage3Block() {
-        // ay is added once per frame rather than scaled by deltaTime, so the acceleration depends
-        // on frame rate.
-        vy += ay;
+        // ay is the change per frame at the target frame rate, scaled by deltaTime so the
+        // acceleration does not depend on frame rate.
+        vy += ay * Application.targetFrameRate * UnityEngine.Time.deltaTime;
         // The speed is capped so the block always falls at least 2 units per second. An upward or
         // slow vy is forced to -2.
         if (vy > -2){

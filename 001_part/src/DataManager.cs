@@ -84,8 +84,11 @@ public class DataManager : SMonoBehaviour<DataManager> {
 			Debug.Log("progress:" + (decimal)loadProgress / targetLoadNum * 100 + "%");
 		}
 		int cnt = 5;
-		// TryParse sets cnt to 0 when the value is missing or not a number.
-		Int32.TryParse(Server.GetBind("interstitial_cnt"), out cnt);
+		int parsed;
+		// A missing or non-numeric value keeps the default of 5.
+		if (Int32.TryParse(Server.GetBind("interstitial_cnt"), out parsed)) {
+			cnt = parsed;
+		}
 		Server_InterstitialCount = cnt;
 
 		isLoadedAll = true;

@@ -8,7 +8,7 @@ public class ImmortalButton : MonoBehaviour {
 	void Start () {
 		sr=GetComponent<SpriteRenderer> ();
 		// Half alpha marks invincibility as off; full opacity marks it on.
-		sr.color = new Color (1, 1, 1, 0.5F);
+		sr.color = new Color (1, 1, 1, Global.immortal ? 1F : 0.5F);
 	}
 
 	void OnTouch(){

@@ -16,10 +16,6 @@ public class PlayerButtonManager : SMonoBehaviour<PlayerButtonManager> {
 	// Use this for initialization
 	void Start () {
 		StartCoroutine(Init());
-
-		// Set right away, before Init finishes, so buttons work as soon as target is assigned,
-		// possibly before force is read.
-		isLoaded=true;
 	}
 	
 	private IEnumerator Init(){
@@ -31,6 +27,8 @@ public class PlayerButtonManager : SMonoBehaviour<PlayerButtonManager> {
 		DM=DataManager.Instance;
 		
 		force = DM.jump;
+		// Buttons work only once target is assigned and force is read.
+		isLoaded=true;
 	}
 	
 	// Update is called once per frame

@@ -116,8 +116,11 @@ public class ServerManager : MonoBehaviour {
 				}else{
 					VelriNex.Global.immortal = false;
 				}
-				// If parsing fails, TryParse leaves interstitialCnt at 0.
-				int.TryParse(VelriNex.Server.GetBind("interstitial_cnt"), out VelriNex.App.interstitialCnt);
+				// If parsing fails, interstitialCnt keeps its value.
+				int cnt;
+				if(int.TryParse(VelriNex.Server.GetBind("interstitial_cnt"), out cnt)){
+					VelriNex.App.interstitialCnt = cnt;
+				}
 			}
 
 			www = null;
