@@ -375,6 +375,13 @@ public class JobTests {
 		Assert.Null(Play.Find("SubCamera").GetComponent<SubCameraSetting>());
 		Assert.Equal(4f, Camera.main.orthographicSize);
 		Assert.Equal(new Vector3(0f, -1f, 0f), Play.Find("StartButton").transform.position);
+		GameObject go = new GameObject("Trigger");
+		go.AddComponent<BoxCollider2D>();
+		CommonSetting cs = go.AddComponent<CommonSetting>();
+		cs.isAutoAddCollision = true;
+		cs.isAutoAddOnlyTrigger = true;
+		Play.Run("wait 1");
+		Assert.True(go.GetComponent<BoxCollider2D>().isTrigger);
 		Play.Clean();
 	}
 }

@@ -15,17 +15,19 @@ public class CommonSetting : MonoBehaviour {
 	/// </summary>
 	void Start () {	
 
+		BoxCollider2D col = this.gameObject.GetComponent<BoxCollider2D>();
 		if(isAutoAddCollision){
-			if(this.gameObject.GetComponent<BoxCollider2D>() != null ){
-				Destroy(this.gameObject.GetComponent<BoxCollider2D>());
+			if(col != null ){
+				Destroy(col);
 			}
-			this.gameObject.AddComponent<BoxCollider2D>();
+			col = this.gameObject.AddComponent<BoxCollider2D>();
 
 		}
 
 		// Requires a BoxCollider2D to be present, either added above or already on the object.
+		// Destroy waits for the end of the frame, so the added collider is set, not the old one.
 		if(isAutoAddOnlyTrigger){
-			this.gameObject.GetComponent<BoxCollider2D>().isTrigger=true;
+			col.isTrigger=true;
 		}
 
 	}
