@@ -133,6 +133,7 @@ public class RuleTests {
 		Assert.Equal(1024m, VelriNex.Math.Pow(2m, 10));
 		Assert.Equal(1m, VelriNex.Math.Pow(7m, 0));
 		Assert.Equal(999999999999999999m, VelriNex.Math.Pow(10m, 20));
+		Assert.Equal(999999999999999999m, VelriNex.Math.Pow(10m, 64));
 	}
 
 	[Fact]

@@ -27,25 +27,33 @@ namespace VelriNex {
 		public static decimal Pow(decimal x, ulong n)
 		{
 			decimal pow = 1;
-			while (n > 0)
+			try
 			{
-				if (n % 2 != 0)
+				while (n > 0)
 				{
-					pow *= x;
-					n--;
+					if (n % 2 != 0)
+					{
+						pow *= x;
+						n--;
+					}
+					else
+					{
+						x = x * x;
+						n >>= 1;
+					}
+					// After the cap is reached the loop stops early, so Pow(10, 20) returns the cap
+					// instead of 1e20.
+					if (pow > 999999999999999999m)
+					{
+						pow = 999999999999999999m;
+						break;
+					}
 				}
-				else
-				{
-					x = x * x;
-					n >>= 1;
-				}
-				// After the cap is reached the loop stops early, so Pow(10, 20) returns the cap
-				// instead of 1e20.
-				if (pow > 999999999999999999m)
-				{
-					pow = 999999999999999999m;
-					break;
-				}
+			}
+			catch (OverflowException)
+			{
+				// A product past decimal's range is far past the cap too.
+				pow = 999999999999999999m;
 			}
 			return pow;
 		}
