@@ -12,7 +12,7 @@ public static class Program {
 			Console.Error.WriteLine("usage: Example.exe PERSISTENT_DATA_FOLDER  (commands on standard input)");
 			return 2;
 		}
-		Application.dataPath = Path.GetFullPath("001_part");
+		Application.dataPath = Path.GetFullPath("Assets");
 		Application.persistentDataPath = Path.GetFullPath(args[0]);
 		Host.RealTime = true;
 		Host.RegisterScene("Title", BuildTitle);

@@ -26,7 +26,7 @@ static class Play {
 
 	static Play() {
 		WebRequest.DefaultWebProxy = null;
-		Application.dataPath = Path.Combine(Root, "001_part");
+		Application.dataPath = Path.Combine(Root, "Assets");
 		Host.RegisterScene("Title", Program.BuildTitle);
 	}
 
