@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class StopBcakButton : MonoBehaviour {
+public class StopBackButton : MonoBehaviour {
     StageManager SM;
     string nextScene = "TitleScene";
 
