@@ -219,7 +219,7 @@ public class Player : MonoBehaviour
 				// The count rises even on refused jumps, so the third press and later ones do
 				// nothing until the floor resets it.
 				jumpCount ++;
-				if (jumpCount > 2)
+				if (jumpCount > MAX_JUMPCOUNT)
 						return;
 				if(SM.isDead) return;
 				if(SM.isClear) return;

@@ -35,7 +35,7 @@ public class StageButton : MonoBehaviour {
 		DM.StageKey = transform.parent.name;
 		// シーンの生成
 		SceneCreator.Instance.CreateDirectories(nextScene, 1);
-		SoundManager.Instance.PlaySE(0);
+		SoundManager.Instance.PlaySE(SoundManager.SE.Tap);
 		if (DM.isOnGameScene) {
 			// Stageの初期化
 			StageManager SCM = StageManager.Instance;

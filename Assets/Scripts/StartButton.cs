@@ -22,7 +22,7 @@ public class StartButton : MonoBehaviour {
 		while (!DM.isLoadedAll) {
 			yield return new WaitForSeconds (0.1f);
 		}
-		SMonoBehaviour<SoundManager>.Instance.PlayBGM (0);
+		SMonoBehaviour<SoundManager>.Instance.PlayBGM (SoundManager.BGM.Title);
 		isUpdate = true;
 	}
 
@@ -43,7 +43,7 @@ public class StartButton : MonoBehaviour {
 
 		SMonoBehaviour<SceneCreator>.Instance.CreateDirectories (nextScene, 1);
 
-		SM.PlaySE (0);
+		SM.PlaySE (SoundManager.SE.Tap);
 	}
 
 }

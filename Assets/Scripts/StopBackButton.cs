@@ -26,7 +26,7 @@ public class StopBackButton : MonoBehaviour {
         if (GameObject.Find("counter") != null) {
             Destroy(GameObject.Find("counter"));
         }
-		SoundManager.Instance.PlaySE (0);
-		SoundManager.Instance.PlayBGM (0);
+		SoundManager.Instance.PlaySE (SoundManager.SE.Tap);
+		SoundManager.Instance.PlayBGM (SoundManager.BGM.Title);
     }
 }

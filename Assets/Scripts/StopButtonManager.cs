@@ -27,7 +27,7 @@ public class StopButtonManager : SMonoBehaviour<StopButtonManager> {
 			// back to 1.
 			Time.timeScale=0;
 
-			SoundManager.Instance.PlaySE (0);
+			SoundManager.Instance.PlaySE (SoundManager.SE.Tap);
 		}else{
 			ReStart();
 			SoundManager.Instance.PlaySE (1);
