@@ -14,13 +14,13 @@ public class SMonoBehaviour<T> : MonoBehaviour where T : MonoBehaviour
 	{
 		get
 		{
-			if(SMonoBehaviour<T>.instance==null) 
+			if(instance==null) 
 			{
-				SMonoBehaviour<T>.instance = (T)FindObjectOfType(typeof(T));
+				instance = (T)FindObjectOfType(typeof(T));
 				// This message is logged on every lookup, including when an instance was found.
 				Debug.Log(typeof(T)+" is nothing");	
 			}
-			return SMonoBehaviour<T>.instance;
+			return instance;
 		}
 	}
 	

@@ -12,8 +12,8 @@ public class StartButton : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 
-		DM = SMonoBehaviour<DataManager>.Instance;
-		SM = SMonoBehaviour<SoundManager>.Instance;
+		DM = DataManager.Instance;
+		SM = SoundManager.Instance;
 
 		StartCoroutine (Init ());
 	}
@@ -22,7 +22,7 @@ public class StartButton : MonoBehaviour {
 		while (!DM.isLoadedAll) {
 			yield return new WaitForSeconds (0.1f);
 		}
-		SMonoBehaviour<SoundManager>.Instance.PlayBGM (SoundManager.BGM.Title);
+		SoundManager.Instance.PlayBGM (SoundManager.BGM.Title);
 		isUpdate = true;
 	}
 
@@ -39,9 +39,9 @@ public class StartButton : MonoBehaviour {
 		}
 
         // 幕を下す
-        SMonoBehaviour<MainCameraSetting>.Instance.ChangeLimitBottom(-400f);
+        MainCameraSetting.Instance.ChangeLimitBottom(-400f);
 
-		SMonoBehaviour<SceneCreator>.Instance.CreateDirectories (nextScene, 1);
+		SceneCreator.Instance.CreateDirectories (nextScene, 1);
 
 		SM.PlaySE (SoundManager.SE.Tap);
 	}

@@ -8,7 +8,7 @@ public class Timer : MonoBehaviour {
 	private TextMesh TM;
 	
 	void Start () {
-		DM = SMonoBehaviour<DataManager>.Instance;
+		DM = DataManager.Instance;
 		TM = GetComponent<TextMesh>();
 	}
 	
