@@ -560,7 +560,7 @@ public class BlockManager : MonoBehaviour {
             var piece = Instantiate(Piece, new Vector3(transform.position.x, transform.position.y, transform.position.z - 1f), transform.rotation) as GameObject;
             var path = "GameScene/Block/" + DM.StageKey + "_" + blockType + "/piece_";
             var random = UnityEngine.Random.Range(0, 5);
-            piece.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(path + "" + random);
+            piece.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(path + random);
 
             piece.transform.parent = transform.parent;
             piece.name = "piece";

@@ -160,9 +160,8 @@ public class DataManager : SMonoBehaviour<DataManager> {
 			// Rows with an empty key are dropped; on a duplicate key the first row wins.
 			if (data[0] == string.Empty) {continue;}
 			if (dict.ContainsKey(data[0])) {continue;}
-			string lst = string.Empty;
 			// A backslash in the row becomes a line break inside its cell.
-			lst = x.Replace('\\', "\n"[0]);
+			string lst = x.Replace('\\', "\n"[0]);
 			// Short rows are padded: 5 cells with needCellLength 8 get 3 commas, giving 8. Longer
 			// rows stay whole.
 			int diff = needCellLength - data.Length;

@@ -151,14 +151,12 @@ public class InputManager : SMonoBehaviour<InputManager> {
 			}		
 		}
 		
-		Ray r = new Ray();
-		RaycastHit2D hit = new RaycastHit2D();
 		for (int i = 0; i < length; i++) {
 			if (isTouchObject[i]) {
 				// Hit objects get TouchEasyConf, then an OnTouch message that objects without a
 				// handler ignore.
-				r = Camera.main.ScreenPointToRay(TouchPosition(0)[i]);
-				hit = Physics2D.Raycast(r.origin, r.direction);
+				Ray r = Camera.main.ScreenPointToRay(TouchPosition(0)[i]);
+				RaycastHit2D hit = Physics2D.Raycast(r.origin, r.direction);
 				// 衝突したかどうかを確認する
 				if (hit.collider != null) {
 				
@@ -183,9 +181,7 @@ public class InputManager : SMonoBehaviour<InputManager> {
 		if (TouchBegan(0)[0]) {
 			isTouching = true;
 			dtime = 0;
-			Ray r = new Ray(); 
-    		hit = new RaycastHit2D();
-			r = Camera.main.ScreenPointToRay(TouchPosition(0)[0]);
+			Ray r = Camera.main.ScreenPointToRay(TouchPosition(0)[0]);
 			hit = Physics2D.Raycast(r.origin, r.direction);
 			if (hit.collider != null) {Debug.Log(hit.collider.gameObject.name);}
 			if (hit.collider == null || hit.collider.gameObject.name != targetName) {
@@ -226,9 +222,7 @@ public class InputManager : SMonoBehaviour<InputManager> {
 	        // touch i.
 	        if (TouchBegan(0)[i]) {
 	        	isTouchingObject[i] = true;
-		        Ray r = new Ray(); 
-	    		hit = new RaycastHit2D();
-				r = Camera.main.ScreenPointToRay(TouchPosition(0)[i]);
+				Ray r = Camera.main.ScreenPointToRay(TouchPosition(0)[i]);
 				hit = Physics2D.Raycast(r.origin, r.direction);
 				if (hit.collider == null || (hit.collider.gameObject.name != touchingName1 && hit.collider.gameObject.name != touchingName2)) {
 					isTouchingObject[i] = false;
@@ -237,9 +231,7 @@ public class InputManager : SMonoBehaviour<InputManager> {
 			// While held, OnTouching runs each frame the pointer stays on a button; another
 			// collider ends the hold, empty space does not.
 			if (isTouchingObject[i]) {
-		        Ray r = new Ray(); 
-	    		hit = new RaycastHit2D();
-				r = Camera.main.ScreenPointToRay(TouchPosition(0)[i]);
+				Ray r = Camera.main.ScreenPointToRay(TouchPosition(0)[i]);
 				hit = Physics2D.Raycast(r.origin, r.direction);
 				if (hit.collider != null) {
 					GameObject obj = hit.collider.gameObject;

@@ -27,7 +27,7 @@ public class MainCameraSetting : SMonoBehaviour<MainCameraSetting> {
 		cameraCom.orthographicSize = Global.BaseScreenHeight / Global.PixelToUnits / 2f;
 
 		// 画面の横縦比が本来の設定より縦に長い場合はレンダリング領域を調整する
-		float baseRatio = Global.BaseScreenHeight / (float)Global.BaseScreenWidth;
+		float baseRatio = Global.BaseScreenHeight / Global.BaseScreenWidth;
 		float realRatio = Screen.height / (float)Screen.width;
 		// Centres the base aspect: base ratio 1.5 against screen ratio 1.2 gives points 0.8, a
 		// viewport from x 0.1 to 0.9.

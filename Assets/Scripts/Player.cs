@@ -180,7 +180,7 @@ public class Player : MonoBehaviour
 				// that direction. On the ground the velocity is set outright.
 				if (jumpCount > 0) {
 						// Scaled by frame time, e.g. speed 5 at 0.02 seconds adds 0.1 per call.
-						Vector2 val = new Vector2 (1f * direction * DM.speed * Time.deltaTime, 0f);
+						Vector2 val = new Vector2 (direction * DM.speed * Time.deltaTime, 0f);
 						if (direction > 0) {
 								if (rb2d.velocity.x > direction * DM.speed)
 										return;			
@@ -195,18 +195,13 @@ public class Player : MonoBehaviour
 						// when column 3 of the stage table is nonzero. A non-numeric value there
 						// throws.
 						if(PM.isTouchingLeft && PM.isTouchingRight){
-								float valy = rb2d.velocity.y;
-								Vector2 val = new Vector2 (0f, valy);
-
 								if(int.Parse(DM.TableStageAt(DM.StageKey)[3]) != 0){
-										rb2d.velocity = val;
+										rb2d.velocity = new Vector2 (0f, rb2d.velocity.y);
 								}
 								return;				
 						}
 						
-						float valy2 = rigidbody2D.velocity.y;
-						Vector2 val2 = new Vector2 (direction * DM.speed, valy2);
-						rb2d.velocity = val2;			
+						rb2d.velocity = new Vector2 (direction * DM.speed, rigidbody2D.velocity.y);
 				}
 		}
 

@@ -75,9 +75,6 @@ public class ServerManager : MonoBehaviour {
 		// Errors are checked before the timeout and isDone, so a failed request is never saved or
 		// applied.
 		if(www.error != null){
-			string title = "接続エラー";
-			string message = serverErrorMes;
-
 			www = null;
 			
 			status = 0;
@@ -88,9 +85,6 @@ public class ServerManager : MonoBehaviour {
 		//通信timeout
 		waitTimer += Time.deltaTime;
 		if(waitTimer > waitTime){
-            string title = "接続エラー";
-			string message = serverErrorMes;
-
 			www = null;
 			
 			status = 0;
@@ -175,12 +169,9 @@ public class ServerManager : MonoBehaviour {
 		aesManaged.KeySize = 256;										//ビット数はここで変更
 		aesManaged.BlockSize = 256;			
 
-		byte[] keyBytes = new byte[aesManaged.KeySize / 8];
-		byte[] ivBytes = new byte[aesManaged.BlockSize / 8];
-
 		// Each string must encode to exactly 32 UTF-8 bytes to fit the 256-bit key and block.
-		keyBytes = Encoding.UTF8.GetBytes (prm_key);
-		ivBytes = Encoding.UTF8.GetBytes (prm_iv);
+		byte[] keyBytes = Encoding.UTF8.GetBytes (prm_key);
+		byte[] ivBytes = Encoding.UTF8.GetBytes (prm_iv);
 
 		//実行
 		var encryptor = aesManaged.CreateEncryptor (keyBytes, ivBytes);

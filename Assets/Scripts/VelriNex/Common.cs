@@ -173,7 +173,7 @@ namespace VelriNex {
 
 
             foreach (KeyValuePair<string, string> kv in savedata) {
-                logStr += string.Empty + kv.Key + "," + kv.Value + "\n";
+                logStr += kv.Key + "," + kv.Value + "\n";
             }
            
 
@@ -364,7 +364,7 @@ namespace VelriNex {
             isEditor = false;
             isAndroid = true;
             isIPhone = false;
-            STREAMING_PATH = string.Empty + Application.streamingAssetsPath;
+            STREAMING_PATH = Application.streamingAssetsPath;
         }
     }
 }

@@ -2,8 +2,6 @@ using GoogleMobileAds.Api;
 
 namespace GoogleMobileAds.Common
 {
-    using Api;
-
     internal interface IGoogleMobileAdsBannerClient
     {
         /// <summary>
