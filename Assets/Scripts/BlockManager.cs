@@ -28,7 +28,7 @@ public class BlockManager : MonoBehaviour {
     bool isStop;
     Vector3 lastPos;
 
-    float oldx;
+    float oldPixelX;
     float oldX;
     float oldY;
 
@@ -53,12 +53,12 @@ public class BlockManager : MonoBehaviour {
     /// Set in Start, since Unity does not allow Random.Range in a field initializer. Each block
     /// gets its own rate in the range 1 to 2.
     /// </summary>
-    float angluerVelocity;
+    float angularVelocity;
 
     float timer;
 
     void Start() {
-        angluerVelocity = UnityEngine.Random.Range(1f, 2f);
+        angularVelocity = UnityEngine.Random.Range(1f, 2f);
         if (isAutoAddBoxCollision) {
             if (gameObject.GetComponent<BoxCollider2D>() != null) {
                 Destroy(gameObject.GetComponent<BoxCollider2D>());
@@ -82,9 +82,9 @@ public class BlockManager : MonoBehaviour {
         // re-applies it harmlessly.
         Physics2D.IgnoreLayerCollision(LayerMask.NameToLayer("Block"), LayerMask.NameToLayer("Block"));
 
-        // oldx is the spawn x converted back to pixels. Stage 5 measures how far a block has slid
-        // sideways against it.
-        oldx = VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX);
+        // oldPixelX is the spawn x converted back to pixels. Stage 5 measures how far a block has
+        // slid sideways against it.
+        oldPixelX = VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX);
         oldX = transform.position.x;
         oldY = transform.position.y;
 		// pattern starts at 0, which is the first state of the stage 9 state machine, whatever
@@ -106,8 +106,8 @@ public class BlockManager : MonoBehaviour {
             return;
         }
 
-        // Stage7 and Stage8 are listed out of order, but dispatch goes by key, so order does not
-        // matter. An unknown key leaves the block unmoved by script.
+        // Stage11 is listed first, but dispatch goes by key, so order does not matter. An unknown
+        // key leaves the block unmoved by script.
         switch (DM.StageKey) {
             case "Stage11":
                 MoveStage11Block();
@@ -160,8 +160,8 @@ public class BlockManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Stop takes no arguments. It is presumably invoked by name from elsewhere, for example
-    /// through SendMessage.
+    /// Invoked by name through SendMessage, when StageManager stops every block at the end of a
+    /// round.
     /// </summary>
     void Stop() {
 
@@ -233,41 +233,41 @@ public class BlockManager : MonoBehaviour {
     /// px above floarY.
     /// </summary>
     void MoveStage2Block() {
-        float xPixelSpeed = 32f;
-        float yPixelSpeed = 32f;
+        float xMargin = 32f;
+        float yMargin = 32f;
         if (blockType == "2A" || blockType == "2B") {
             // The distance from the top is in pixels. Once past the lower limit, the block is
             // clamped back to it.
-            if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) > SM.floarY - 2f * yPixelSpeed) {
+            if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) > SM.floarY - 2f * yMargin) {
                 float vy = gameObject.GetComponent<Rigidbody2D>().velocity.y;
                 float tx = transform.position.x;
-                transform.position = new Vector2(tx, VelriNex.Global.BaseTopLeftY - (SM.floarY - 2f * yPixelSpeed) / VelriNex.Global.PixelToUnits);
+                transform.position = new Vector2(tx, VelriNex.Global.BaseTopLeftY - (SM.floarY - 2f * yMargin) / VelriNex.Global.PixelToUnits);
                 // Adding -2·vy to vy leaves -vy, which mirrors the vertical speed with no energy
                 // loss.
                 gameObject.GetComponent<Rigidbody2D>().velocity += new Vector2(0, -2f * vy);
                 SoundManager.Instance.PlaySE(2);
             }
-            if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) < yPixelSpeed) {
+            if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) < yMargin) {
                 float vy = gameObject.GetComponent<Rigidbody2D>().velocity.y;
                 float tx = transform.position.x;
-                // This uses xPixelSpeed for the top clamp. It equals yPixelSpeed at 32, so the
-                // result is the same.
-                transform.position = new Vector2(tx,  VelriNex.Global.BaseTopLeftY - xPixelSpeed / VelriNex.Global.PixelToUnits);
+                // This uses xMargin for the top clamp. It equals yMargin at 32, so the result is
+                // the same.
+                transform.position = new Vector2(tx,  VelriNex.Global.BaseTopLeftY - xMargin / VelriNex.Global.PixelToUnits);
                 gameObject.GetComponent<Rigidbody2D>().velocity += new Vector2(0, -2f * vy);
                 SoundManager.Instance.PlaySE(2);
             }
-            if (VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) > VelriNex.Global.BaseScreenWidth - xPixelSpeed) {
+            if (VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) > VelriNex.Global.BaseScreenWidth - xMargin) {
                 float vx = gameObject.GetComponent<Rigidbody2D>().velocity.x;
                 float ty = transform.position.y;
-                transform.position = new Vector2(VelriNex.Global.BaseTopLeftX + (VelriNex.Global.BaseScreenWidth - xPixelSpeed) / VelriNex.Global.PixelToUnits, ty);
+                transform.position = new Vector2(VelriNex.Global.BaseTopLeftX + (VelriNex.Global.BaseScreenWidth - xMargin) / VelriNex.Global.PixelToUnits, ty);
                 // The same mirror applied to the horizontal speed at the right wall.
                 gameObject.GetComponent<Rigidbody2D>().velocity += new Vector2(-2f * vx, 0);
                 SoundManager.Instance.PlaySE(2);
             }
-            if (VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) < xPixelSpeed) {
+            if (VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) < xMargin) {
                 float vx = gameObject.GetComponent<Rigidbody2D>().velocity.x;
                 float ty = transform.position.y;
-                transform.position = new Vector2(VelriNex.Global.BaseTopLeftX + xPixelSpeed / VelriNex.Global.PixelToUnits, ty);
+                transform.position = new Vector2(VelriNex.Global.BaseTopLeftX + xMargin / VelriNex.Global.PixelToUnits, ty);
                 gameObject.GetComponent<Rigidbody2D>().velocity += new Vector2(-2f * vx, 0);
                 SoundManager.Instance.PlaySE(2);
             }
@@ -275,28 +275,28 @@ public class BlockManager : MonoBehaviour {
     }
     void MoveStage2Block_BK() {
 
-        float xPixelSpeed = 400f;
-        float yPixelSpeed = 80f;
+        float slideDepth = 400f;
+        float slideWidth = 80f;
 
         if (blockType == "2A") {
-            if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) < xPixelSpeed) {
+            if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) < slideDepth) {
                 transform.position += new Vector3(0, -DM.blockSpeed * UnityEngine.Time.deltaTime, 0);
-            } else if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) > xPixelSpeed) {
-                if (oldx - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) < yPixelSpeed) {
+            } else if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) > slideDepth) {
+                if (oldPixelX - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) < slideWidth) {
                     transform.position += new Vector3(-DM.blockSpeed * UnityEngine.Time.deltaTime, 0, 0);
-                } else if (oldx - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) > yPixelSpeed) {
+                } else if (oldPixelX - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) > slideWidth) {
                     transform.position += new Vector3(0,-  DM.blockSpeed * UnityEngine.Time.deltaTime, 0);
                 }
             }
         }
 
         if (blockType == "2B") {
-            if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) < xPixelSpeed) {
+            if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) < slideDepth) {
                 transform.position += new Vector3(0, -DM.blockSpeed * UnityEngine.Time.deltaTime, 0);
-            } else if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) > xPixelSpeed) {
-                if (oldx - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) > -yPixelSpeed) {
+            } else if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) > slideDepth) {
+                if (oldPixelX - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) > -slideWidth) {
                     transform.position += new Vector3(DM.blockSpeed * UnityEngine.Time.deltaTime, 0, 0);
-                } else if (oldx - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) < -yPixelSpeed) {
+                } else if (oldPixelX - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) < -slideWidth) {
                     transform.position += new Vector3(0,- DM.blockSpeed * UnityEngine.Time.deltaTime, 0);
                 }
             }
@@ -315,34 +315,34 @@ public class BlockManager : MonoBehaviour {
         transform.position += new Vector3(vx * UnityEngine.Time.deltaTime, vy * UnityEngine.Time.deltaTime, 0);
     }
     void MoveStage3Block_BK() {
-        float xPixelSpeed = 20f;
-        float yPixelSpeed = 20f;
+        float xMargin = 20f;
+        float yMargin = 20f;
         if (blockType == "3A") {
-            if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) > SM.floarY - 2f * yPixelSpeed) {
+            if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) > SM.floarY - 2f * yMargin) {
                 float vy = gameObject.GetComponent<Rigidbody2D>().velocity.y;
                 float tx = transform.position.x;
-                transform.position = new Vector2(tx, VelriNex.Global.BaseTopLeftY - (SM.floarY - 2f * yPixelSpeed) / VelriNex.Global.PixelToUnits);
+                transform.position = new Vector2(tx, VelriNex.Global.BaseTopLeftY - (SM.floarY - 2f * yMargin) / VelriNex.Global.PixelToUnits);
                 gameObject.GetComponent<Rigidbody2D>().velocity += new Vector2(0, -2f * vy);
                 SoundManager.Instance.PlaySE(2);
             }
-            if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) < yPixelSpeed) {
+            if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) < yMargin) {
                 float vy = gameObject.GetComponent<Rigidbody2D>().velocity.y;
                 float tx = transform.position.x;
-                transform.position = new Vector2(tx, VelriNex.Global.BaseTopLeftY - xPixelSpeed / VelriNex.Global.PixelToUnits);
+                transform.position = new Vector2(tx, VelriNex.Global.BaseTopLeftY - xMargin / VelriNex.Global.PixelToUnits);
                 gameObject.GetComponent<Rigidbody2D>().velocity += new Vector2(0, -2f * vy);
                 SoundManager.Instance.PlaySE(2);
             }
-            if (VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) > VelriNex.Global.BaseScreenWidth - xPixelSpeed) {
+            if (VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) > VelriNex.Global.BaseScreenWidth - xMargin) {
                 float vx = gameObject.GetComponent<Rigidbody2D>().velocity.x;
                 float ty = transform.position.y;
-                transform.position = new Vector2(VelriNex.Global.BaseTopLeftX + (VelriNex.Global.BaseScreenWidth - xPixelSpeed) / VelriNex.Global.PixelToUnits, ty);
+                transform.position = new Vector2(VelriNex.Global.BaseTopLeftX + (VelriNex.Global.BaseScreenWidth - xMargin) / VelriNex.Global.PixelToUnits, ty);
                 gameObject.GetComponent<Rigidbody2D>().velocity += new Vector2(-2f * vx, 0);
                 SoundManager.Instance.PlaySE(2);
             }
-            if (VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) < xPixelSpeed) {
+            if (VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) < xMargin) {
                 float vx = gameObject.GetComponent<Rigidbody2D>().velocity.x;
                 float ty = transform.position.y;
-                transform.position = new Vector2(VelriNex.Global.BaseTopLeftX + xPixelSpeed / VelriNex.Global.PixelToUnits, ty);
+                transform.position = new Vector2(VelriNex.Global.BaseTopLeftX + xMargin / VelriNex.Global.PixelToUnits, ty);
                 gameObject.GetComponent<Rigidbody2D>().velocity += new Vector2(-2f * vx, 0);
                 SoundManager.Instance.PlaySE(2);
             }
@@ -359,32 +359,32 @@ public class BlockManager : MonoBehaviour {
     /// </summary>
     void MoveStage5Block() {
 
-        float xPixelSpeed = 360f;
-        float yPixelSpeed = 80f;
+        float slideDepth = 360f;
+        float slideWidth = 80f;
 
         if (ax < 0) {
-            if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) < xPixelSpeed) {
+            if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) < slideDepth) {
                 transform.position += new Vector3(0, vy * UnityEngine.Time.deltaTime, 0);
-            } else if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) > xPixelSpeed) {
-                // oldx minus the current pixel x is positive when the block is left of its spawn.
-                // Under 80 px, it keeps sliding.
-                if (oldx - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) < yPixelSpeed) {
+            } else if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) > slideDepth) {
+                // oldPixelX minus the current pixel x is positive when the block is left of its
+                // spawn. Under 80 px, it keeps sliding.
+                if (oldPixelX - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) < slideWidth) {
                     // Sideways motion reuses vy. With vy negative this moves left, and the ax > 0
                     // branch negates it to move right.
                     transform.position += new Vector3(vy * UnityEngine.Time.deltaTime, 0, 0);
-                } else if (oldx - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) > yPixelSpeed) {
+                } else if (oldPixelX - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) > slideWidth) {
                     transform.position += new Vector3(0, vy * UnityEngine.Time.deltaTime, 0);
                 }
             }
         }
 
         if (ax > 0) {
-            if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) < xPixelSpeed) {
+            if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) < slideDepth) {
                 transform.position += new Vector3(0, vy * UnityEngine.Time.deltaTime, 0);
-            } else if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) > xPixelSpeed) {
-                if (oldx - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) > -yPixelSpeed) {
+            } else if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) > slideDepth) {
+                if (oldPixelX - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) > -slideWidth) {
                     transform.position += new Vector3(-vy * UnityEngine.Time.deltaTime, 0, 0);
-                } else if (oldx - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) < -yPixelSpeed) {
+                } else if (oldPixelX - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) < -slideWidth) {
                     transform.position += new Vector3(0, vy * UnityEngine.Time.deltaTime, 0);
                 }
             }
@@ -419,7 +419,7 @@ public class BlockManager : MonoBehaviour {
             
             // The vertical offset follows ax·cos(rate·angle). While it is positive, the block hops
             // above oldY and drifts left at 4 units per second. Otherwise it sits on oldY.
-            var value =  ax * Mathf.Cos (angluerVelocity * angle);
+            var value =  ax * Mathf.Cos (angularVelocity * angle);
             // angle grows by a fixed step per frame: with vx = 0 the step is 0.25, with vx = 3 it
             // is 0.0625. A vx of -1 would divide by zero.
             angle += 1f / (vx+1) * 0.25f;

@@ -147,9 +147,9 @@ public class DataManager : SMonoBehaviour<DataManager> {
 	/// <param name="needCellLength">必要な行の長さ</param>
 	public Dictionary<string,string[]> GetParseCheckedCSV(string con, int skipline, int needCellLength) {
 		int cnt = 0;
-		string[] lbl = con.Split("\n"[0]);
+		string[] lines = con.Split("\n"[0]);
 		Dictionary<string, string[]> dict = new Dictionary<string, string[]>();
-		foreach (string x in lbl) {
+		foreach (string x in lines) {
 			// Lines before index skipline are skipped; all later lines are parsed.
 			if (cnt != skipline) {
 				cnt++;

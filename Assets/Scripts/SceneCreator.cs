@@ -51,16 +51,16 @@ public class SceneCreator : SMonoBehaviour<SceneCreator> {
 
 		//コモンシーンの読み込み
 		if (GameObject.Find("CommonScene") == null) {
-			GameObject tmp0 = new GameObject();
-			tmp0.name = "CommonScene";
-			CreateDirectories_("CommonScene", tmp0, dirList.text.Split("\n"[0]));
+			GameObject commonScene = new GameObject();
+			commonScene.name = "CommonScene";
+			CreateDirectories_("CommonScene", commonScene, dirList.text.Split("\n"[0]));
 		}
 		// A scene cached by mode 1 is reactivated rather than rebuilt.
 		if (!cache.ContainsKey(scene)) {
-			GameObject tmp1 = new GameObject();		
-			tmp1.name = scene;
-			CreateDirectories_(scene, tmp1, dirList.text.Split("\n"[0]));
-			nowScene = tmp1;
+			GameObject newScene = new GameObject();		
+			newScene.name = scene;
+			CreateDirectories_(scene, newScene, dirList.text.Split("\n"[0]));
+			nowScene = newScene;
 		} else {
 			cache[scene].SetActive(true);
 			nowScene = cache[scene];
@@ -81,21 +81,21 @@ public class SceneCreator : SMonoBehaviour<SceneCreator> {
 		if (relativePath == string.Empty) {
 			relativePath = dir;
 		}
-		List<string> targetList00 = new List<string>(); // ファイル名のみのリストは別に用意
-		List<string> targetList01 = new List<string>(); // 上位ディレクトリのパスを切ったリスト
+		List<string> fileNames = new List<string>(); // ファイル名のみのリストは別に用意
+		List<string> subPaths = new List<string>(); // 上位ディレクトリのパスを切ったリスト
 		foreach (string element in fileList) {
 			// 検索ディレクトリの絶対ディレクトリが含まれていた場合だけ追加
 			if (element.IndexOf(dir + "/") != -1) {
-				string rt = element.Replace(dir + "/", string.Empty);
-				targetList01.Add(rt);
+				string subPath = element.Replace(dir + "/", string.Empty);
+				subPaths.Add(subPath);
 				// 余計なパスが含まれていない場合はファイル名だけのリストに保存
-				if (rt.IndexOf("/") == -1) {
-					targetList00.Add(rt);
+				if (subPath.IndexOf("/") == -1) {
+					fileNames.Add(subPath);
 				}
 			}
 		}
 
-		foreach(string fName in targetList00) {
+		foreach(string fName in fileNames) {
 			// Direct prefabs load from Resources without the extension; other direct entries
 			// become empty folder objects, so each subfolder needs its own line in the list.
 			if (fName.IndexOf("/") == -1 && fName.IndexOf(".prefab") >= 0) {
@@ -108,10 +108,10 @@ public class SceneCreator : SMonoBehaviour<SceneCreator> {
 				instance.name = Path.GetFileNameWithoutExtension(path);
 			} else {
 				Debug.Log(fName);
-				GameObject tmp = new GameObject();
-				tmp.transform.parent = parent.transform;
-				tmp.name = fName;
-				CreateDirectories_(fName, tmp, targetList01.ToArray(), relativePath + "/" + fName);
+				GameObject folder = new GameObject();
+				folder.transform.parent = parent.transform;
+				folder.name = fName;
+				CreateDirectories_(fName, folder, subPaths.ToArray(), relativePath + "/" + fName);
 			}
 		}
 	}

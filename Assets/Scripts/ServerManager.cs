@@ -161,20 +161,20 @@ public class ServerManager : MonoBehaviour {
 
 	//暗号化メソッド , keyは32ケタ, ivは(init vectorのことらしい)32ケタ
 	public static string EncryptRJ256(string prm_key, string prm_iv, string prm_text_to_encrypt){
-		var aesManaged = new RijndaelManaged ();						//メソッドを使用
+		var rijndael = new RijndaelManaged ();						//メソッドを使用
 
-		aesManaged.Padding = PaddingMode.PKCS7;
-		aesManaged.Mode = CipherMode.CBC;
+		rijndael.Padding = PaddingMode.PKCS7;
+		rijndael.Mode = CipherMode.CBC;
 		// A 256-bit block is Rijndael, not standard AES, so decryption needs the same block size.
-		aesManaged.KeySize = 256;										//ビット数はここで変更
-		aesManaged.BlockSize = 256;			
+		rijndael.KeySize = 256;										//ビット数はここで変更
+		rijndael.BlockSize = 256;			
 
 		// Each string must encode to exactly 32 UTF-8 bytes to fit the 256-bit key and block.
 		byte[] keyBytes = Encoding.UTF8.GetBytes (prm_key);
 		byte[] ivBytes = Encoding.UTF8.GetBytes (prm_iv);
 
 		//実行
-		var encryptor = aesManaged.CreateEncryptor (keyBytes, ivBytes);
+		var encryptor = rijndael.CreateEncryptor (keyBytes, ivBytes);
 		var memoryStream = new MemoryStream();
 		var cryptoStream = new CryptoStream (
 				memoryStream,											//この２行は
