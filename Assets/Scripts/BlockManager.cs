@@ -220,12 +220,12 @@ public class BlockManager : MonoBehaviour {
             blockType == "11B" ||
             blockType == "11C" ) {
             // Only 11A, 11B and 11C move. Any other type on this stage stays put.
-            transform.position += new Vector3(0, -DM.blockSpeed * UnityEngine.Time.deltaTime, 0);
+            transform.position += new Vector3(0, -DM.blockSpeed * Time.deltaTime, 0);
         }
     }
 
     void MoveStage1Block() {
-        transform.position += new Vector3(vx * UnityEngine.Time.deltaTime, vy * UnityEngine.Time.deltaTime, 0);
+        transform.position += new Vector3(vx * Time.deltaTime, vy * Time.deltaTime, 0);
     }
 
     /// <summary>
@@ -280,24 +280,24 @@ public class BlockManager : MonoBehaviour {
 
         if (blockType == "2A") {
             if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) < slideDepth) {
-                transform.position += new Vector3(0, -DM.blockSpeed * UnityEngine.Time.deltaTime, 0);
+                transform.position += new Vector3(0, -DM.blockSpeed * Time.deltaTime, 0);
             } else if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) > slideDepth) {
                 if (oldPixelX - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) < slideWidth) {
-                    transform.position += new Vector3(-DM.blockSpeed * UnityEngine.Time.deltaTime, 0, 0);
+                    transform.position += new Vector3(-DM.blockSpeed * Time.deltaTime, 0, 0);
                 } else if (oldPixelX - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) > slideWidth) {
-                    transform.position += new Vector3(0,-  DM.blockSpeed * UnityEngine.Time.deltaTime, 0);
+                    transform.position += new Vector3(0,-  DM.blockSpeed * Time.deltaTime, 0);
                 }
             }
         }
 
         if (blockType == "2B") {
             if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) < slideDepth) {
-                transform.position += new Vector3(0, -DM.blockSpeed * UnityEngine.Time.deltaTime, 0);
+                transform.position += new Vector3(0, -DM.blockSpeed * Time.deltaTime, 0);
             } else if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) > slideDepth) {
                 if (oldPixelX - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) > -slideWidth) {
-                    transform.position += new Vector3(DM.blockSpeed * UnityEngine.Time.deltaTime, 0, 0);
+                    transform.position += new Vector3(DM.blockSpeed * Time.deltaTime, 0, 0);
                 } else if (oldPixelX - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) < -slideWidth) {
-                    transform.position += new Vector3(0,- DM.blockSpeed * UnityEngine.Time.deltaTime, 0);
+                    transform.position += new Vector3(0,- DM.blockSpeed * Time.deltaTime, 0);
                 }
             }
         }
@@ -306,13 +306,13 @@ public class BlockManager : MonoBehaviour {
     void MoveStage3Block() {
         // ay is the change per frame at the target frame rate, scaled by deltaTime so the
         // acceleration does not depend on frame rate.
-        vy += ay * Application.targetFrameRate * UnityEngine.Time.deltaTime;
+        vy += ay * Application.targetFrameRate * Time.deltaTime;
         // The speed is capped so the block always falls at least 2 units per second. An upward or
         // slow vy is forced to -2.
         if (vy > -2){
             vy = -2f;
         }
-        transform.position += new Vector3(vx * UnityEngine.Time.deltaTime, vy * UnityEngine.Time.deltaTime, 0);
+        transform.position += new Vector3(vx * Time.deltaTime, vy * Time.deltaTime, 0);
     }
     void MoveStage3Block_BK() {
         float xMargin = 20f;
@@ -350,7 +350,7 @@ public class BlockManager : MonoBehaviour {
     }
 
     void MoveStage4Block() {
-        transform.position += new Vector3(vx * UnityEngine.Time.deltaTime, vy * UnityEngine.Time.deltaTime, 0);
+        transform.position += new Vector3(vx * Time.deltaTime, vy * Time.deltaTime, 0);
     }
 
     /// <summary>
@@ -364,28 +364,28 @@ public class BlockManager : MonoBehaviour {
 
         if (ax < 0) {
             if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) < slideDepth) {
-                transform.position += new Vector3(0, vy * UnityEngine.Time.deltaTime, 0);
+                transform.position += new Vector3(0, vy * Time.deltaTime, 0);
             } else if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) > slideDepth) {
                 // oldPixelX minus the current pixel x is positive when the block is left of its
                 // spawn. Under 80 px, it keeps sliding.
                 if (oldPixelX - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) < slideWidth) {
                     // Sideways motion reuses vy. With vy negative this moves left, and the ax > 0
                     // branch negates it to move right.
-                    transform.position += new Vector3(vy * UnityEngine.Time.deltaTime, 0, 0);
+                    transform.position += new Vector3(vy * Time.deltaTime, 0, 0);
                 } else if (oldPixelX - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) > slideWidth) {
-                    transform.position += new Vector3(0, vy * UnityEngine.Time.deltaTime, 0);
+                    transform.position += new Vector3(0, vy * Time.deltaTime, 0);
                 }
             }
         }
 
         if (ax > 0) {
             if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) < slideDepth) {
-                transform.position += new Vector3(0, vy * UnityEngine.Time.deltaTime, 0);
+                transform.position += new Vector3(0, vy * Time.deltaTime, 0);
             } else if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) > slideDepth) {
                 if (oldPixelX - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) > -slideWidth) {
-                    transform.position += new Vector3(-vy * UnityEngine.Time.deltaTime, 0, 0);
+                    transform.position += new Vector3(-vy * Time.deltaTime, 0, 0);
                 } else if (oldPixelX - VelriNex.Global.PixelToUnits * (transform.position.x - VelriNex.Global.BaseTopLeftX) < -slideWidth) {
-                    transform.position += new Vector3(0, vy * UnityEngine.Time.deltaTime, 0);
+                    transform.position += new Vector3(0, vy * Time.deltaTime, 0);
                 }
             }
         }
@@ -405,7 +405,7 @@ public class BlockManager : MonoBehaviour {
                 vy = 0f;
             }
         }
-        transform.position += new Vector3(vx * UnityEngine.Time.deltaTime, vy * UnityEngine.Time.deltaTime, 0);
+        transform.position += new Vector3(vx * Time.deltaTime, vy * Time.deltaTime, 0);
     }
 
     void MoveStage8Block() {
@@ -441,14 +441,14 @@ public class BlockManager : MonoBehaviour {
                 vy = 0f;
             }
         }
-        transform.position += new Vector3(vx * UnityEngine.Time.deltaTime, vy * UnityEngine.Time.deltaTime, 0);
+        transform.position += new Vector3(vx * Time.deltaTime, vy * Time.deltaTime, 0);
     }
 
     void MoveStage8Block_BK() {
         
         if (blockType == "8A") {
             vy += ay;
-            transform.position += new Vector3(vx * UnityEngine.Time.deltaTime, vy * UnityEngine.Time.deltaTime, 0);
+            transform.position += new Vector3(vx * Time.deltaTime, vy * Time.deltaTime, 0);
             if (VelriNex.Global.PixelToUnits * (VelriNex.Global.BaseTopLeftY - transform.position.y) > 400f && !isShoken) {
                 vy = 3f;
                 ay =  -0.1f;
@@ -474,7 +474,7 @@ public class BlockManager : MonoBehaviour {
         
         if (ax > 0) {
             if (pattern == 4) {
-                transform.position += new Vector3(vx * UnityEngine.Time.deltaTime, vy * UnityEngine.Time.deltaTime, 0);
+                transform.position += new Vector3(vx * Time.deltaTime, vy * Time.deltaTime, 0);
             }
 
             // The states are checked in the order 4, 0, 2, 1, 3. A block that enters 1 in this
@@ -483,9 +483,9 @@ public class BlockManager : MonoBehaviour {
                 if (Mathf.Abs(transform.position.x - StageManager.Instance.nowPlayer.transform.position.x) < 1f) {
                     pattern = 1;
                     vy = 3f;
-                    transform.position += new Vector3(0, vy * UnityEngine.Time.deltaTime, 0);
+                    transform.position += new Vector3(0, vy * Time.deltaTime, 0);
                 } else {
-                    transform.position += new Vector3(vx * UnityEngine.Time.deltaTime, vy * UnityEngine.Time.deltaTime, 0);
+                    transform.position += new Vector3(vx * Time.deltaTime, vy * Time.deltaTime, 0);
                 }
 
             }
@@ -496,9 +496,9 @@ public class BlockManager : MonoBehaviour {
                 if (Mathf.Abs(transform.position.x - StageManager.Instance.nowPlayer.transform.position.x) > 1f) {
                     pattern = 3;
                     vy = -3f;
-                    transform.position += new Vector3(0, vy * UnityEngine.Time.deltaTime, 0);
+                    transform.position += new Vector3(0, vy * Time.deltaTime, 0);
                 } else {
-                    transform.position += new Vector3(vx * UnityEngine.Time.deltaTime, vy * UnityEngine.Time.deltaTime, 0);
+                    transform.position += new Vector3(vx * Time.deltaTime, vy * Time.deltaTime, 0);
                 }
             }
 
@@ -510,9 +510,9 @@ public class BlockManager : MonoBehaviour {
                     if (pattern == 1) {
                         pattern = 2;
                     }
-                    transform.position += new Vector3(vx * UnityEngine.Time.deltaTime, vy * UnityEngine.Time.deltaTime, 0);
+                    transform.position += new Vector3(vx * Time.deltaTime, vy * Time.deltaTime, 0);
                 } else {
-                    transform.position += new Vector3(0, vy * UnityEngine.Time.deltaTime, 0);
+                    transform.position += new Vector3(0, vy * Time.deltaTime, 0);
                 }
             }
 
@@ -525,9 +525,9 @@ public class BlockManager : MonoBehaviour {
                         pattern = 4;
                     }
 
-                    transform.position += new Vector3(vx * UnityEngine.Time.deltaTime, vy * UnityEngine.Time.deltaTime, 0);
+                    transform.position += new Vector3(vx * Time.deltaTime, vy * Time.deltaTime, 0);
                 } else {
-                    transform.position += new Vector3(0, vy * UnityEngine.Time.deltaTime, 0);
+                    transform.position += new Vector3(0, vy * Time.deltaTime, 0);
                 }
             }
             // The y value is clamped to -1.5 to 3.5 world units, and hitting either bound forces
@@ -542,12 +542,12 @@ public class BlockManager : MonoBehaviour {
             }
 
         }else{
-            transform.position += new Vector3(vx * UnityEngine.Time.deltaTime, vy * UnityEngine.Time.deltaTime, 0);
+            transform.position += new Vector3(vx * Time.deltaTime, vy * Time.deltaTime, 0);
         }
     }
 
     void MoveStage10Block() {
-        transform.position += new Vector3(vx * UnityEngine.Time.deltaTime, vy * UnityEngine.Time.deltaTime, 0);
+        transform.position += new Vector3(vx * Time.deltaTime, vy * Time.deltaTime, 0);
     }
 
     /// <summary>
