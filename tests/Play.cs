@@ -38,7 +38,8 @@ static class Play {
 		ServerManager.instance = null;
 		Global.immortal = false;
 		UnityEngine.Random.seed = 7;
-		SaveDir = saveDir ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		// No 9 in the folder name: GetSprite treats a path holding "999" apart.
+		SaveDir = saveDir ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N").Replace('9', '8'));
 		Application.persistentDataPath = SaveDir;
 		App.confPath = string.Empty;
 		Server.SetBind();
