@@ -480,7 +480,7 @@ public class BlockManager : MonoBehaviour {
             // The states are checked in the order 4, 0, 2, 1, 3. A block that enters 1 in this
             // frame is also stepped by the state 1 code in the same frame, and likewise 2 by 3.
             if (pattern == 0) {
-                if (Mathf.Abs(transform.position.x - StageManager.Instance.nowPlayer.transform.position.x) < 1f) {
+                if (Mathf.Abs(transform.position.x - SM.nowPlayer.transform.position.x) < 1f) {
                     pattern = 1;
                     vy = 3f;
                     transform.position += new Vector3(0, vy * Time.deltaTime, 0);
@@ -493,7 +493,7 @@ public class BlockManager : MonoBehaviour {
             // State 2 flies level until the player is more than 1 unit away in x, then dives at 3
             // units per second in state 3.
             if (pattern == 2) {
-                if (Mathf.Abs(transform.position.x - StageManager.Instance.nowPlayer.transform.position.x) > 1f) {
+                if (Mathf.Abs(transform.position.x - SM.nowPlayer.transform.position.x) > 1f) {
                     pattern = 3;
                     vy = -3f;
                     transform.position += new Vector3(0, vy * Time.deltaTime, 0);
@@ -505,7 +505,7 @@ public class BlockManager : MonoBehaviour {
             // State 1 rises until the block is more than 1 unit above the player. It then flies
             // level in state 2.
             if (pattern == 1) {
-                if (transform.position.y - StageManager.Instance.nowPlayer.transform.position.y > 1f) {
+                if (transform.position.y - SM.nowPlayer.transform.position.y > 1f) {
                     vy = 0f;
                     if (pattern == 1) {
                         pattern = 2;
@@ -519,7 +519,7 @@ public class BlockManager : MonoBehaviour {
             // State 3 dives until the block is within 0.5 units of the player's height. It then
             // flies level for good in state 4.
             if (pattern == 3) {
-                if (Mathf.Abs(transform.position.y - StageManager.Instance.nowPlayer.transform.position.y) < 0.5f) {
+                if (Mathf.Abs(transform.position.y - SM.nowPlayer.transform.position.y) < 0.5f) {
                     vy = 0f;
                     if (pattern == 3) {
                         pattern = 4;

@@ -22,7 +22,7 @@ public class StartButton : MonoBehaviour {
 		while (!DM.isLoadedAll) {
 			yield return new WaitForSeconds (0.1f);
 		}
-		SoundManager.Instance.PlayBGM (SoundManager.BGM.Title);
+		SM.PlayBGM (SoundManager.BGM.Title);
 		isUpdate = true;
 	}
 
